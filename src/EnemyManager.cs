@@ -34,11 +34,11 @@ public class EnemyManager : MonoBehaviour {
                 spawnPoints[spawnPointIndex].position,
                 spawnPoints[spawnPointIndex].rotation
                 );
-            // Spawned enemies are placed at height 100 whatever the spawn point height, with
-            // rotation z set to 0.
+            // Spawned enemies are placed at height 100 whatever the spawn point height, keeping the
+            // spawn point's heading with rotation z set to 0.
             __obj.transform.position = new Vector3(__obj.transform.position.x, 100, __obj.transform.position.z);
             __obj.transform.rotation = Quaternion.Euler
-                (new Vector3(__obj.transform.rotation.x, __obj.transform.rotation.y, 0));
+                (new Vector3(__obj.transform.eulerAngles.x, __obj.transform.eulerAngles.y, 0));
             enemyCnt++;
         }
     }
@@ -56,9 +56,8 @@ public class EnemyManager : MonoBehaviour {
             );
         __obj.transform.position = new Vector3(__obj.transform.position.x, 100, __obj.transform.position.z);
 
-        // Quaternion x and y components are passed in as Euler angles here.
         __obj.transform.rotation = Quaternion.Euler
-            (new Vector3(__obj.transform.rotation.x, __obj.transform.rotation.y, 0));
+            (new Vector3(__obj.transform.eulerAngles.x, __obj.transform.eulerAngles.y, 0));
 
         enemyCnt++;
         yield return new WaitForSecondsRealtime(1f);

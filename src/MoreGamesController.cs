@@ -33,6 +33,7 @@ public class MoreGamesController : MonoBehaviour
 
     private string iconurl;
     private string paidUrl;
+    private WWW paidWWW;
     
     private int itemCnt;
     private float speed = 500;
@@ -83,12 +84,34 @@ public class MoreGamesController : MonoBehaviour
             Debug.Log(adManager.getGameMode().ToString());
             setActiveMoreGames(false);            
         }
+        else
+        {
+            paidWWW = webDBHelper.getPaidUrl();
+        }
     }
 
     // Update is called once per frame
     [System.Obsolete]
     void Update()
     {        
+        // An arrow's move carries the container to endPosition at speed units a second.
+        if ( leftClicked || rightClicked )
+        {
+            float fraction = (Time.time - startTime) * speed / journeyLength;
+            container.position = Vector3.Lerp(startPosition, endPosition, fraction);
+            if ( fraction >= 1 )
+            {
+                leftClicked = false;
+                rightClicked = false;
+            }
+        }
+
+        // the paid app's id goes on to the ad-free button once its request is done
+        if ( paidUrl == null && paidWWW != null && paidWWW.isDone && paidWWW.error == null )
+        {
+            setPaidUrl(paidWWW.text);
+        }
+
         // Nothing is loaded in screenshot mode, and Start already hid the panel for that mode.
         if ( adManager.getGameMode() != GameMode.screenshot)
         {
@@ -135,10 +158,10 @@ public class MoreGamesController : MonoBehaviour
                         }
                         else 
                         {
-                            int currentWebDBLoadedCnt = webDBHelper.getLoadedCount();
+                            // Icons already on disk were not downloaded, so fewer may be counted
+                            // than there are links: the rest of the list is built before finishing.
+                            int currentWebDBLoadedCnt = webDBHelper.getLinkList().Count;
                             
-                            // The count can still rise on the frame that the helper reports
-                            // completion, so remaining buttons are built before finishing.
                             if(currentWebDBLoadedCnt > currentLoadedLinkBtnCnt)
                             {
                                 loadLinkBtnsPart(webDBHelper.getLinkList(), currentLoadedLinkBtnCnt, currentWebDBLoadedCnt);
@@ -202,12 +225,12 @@ public class MoreGamesController : MonoBehaviour
     }
 
     /// <summary>
-    /// Builds a button for every entry with a non-empty url; getScreenRatio is not called here, so
-    /// itemWidth uses whatever ratioWidth already holds.
+    /// Builds a button for every entry with a non-empty url; the container grows by each item's width.
     /// </summary>
     private void loadLinkBtns(List<LinkInfo> linkListDB)
     {
         itemCnt = linkListDB.Count;
+        getScreenRatio();
 
         initPoint = container.position.x;
 
@@ -235,6 +258,7 @@ public class MoreGamesController : MonoBehaviour
                 linkBtnItem.transform.SetParent(container, false);
 
                 itemWidth = linkBtnItem.transform.GetComponent<RectTransform>().rect.width * ratioWidth;
+                containerWidth += itemWidth + gapWidth;
             }
         }
         btnLoaded = true;
@@ -269,6 +293,7 @@ public class MoreGamesController : MonoBehaviour
                 linkBtnItem.transform.SetParent(container, false);
 
                 itemWidth = linkBtnItem.transform.GetComponent<RectTransform>().rect.width * ratioWidth;
+                containerWidth += itemWidth + gapWidth;
             }
         }
     }

@@ -97,11 +97,15 @@ public class WebDBHelper : MonoBehaviour
                 {
                     imageDownLoaded = false;
 
-                    // An entry with an empty icon url starts no download and never advances
-                    // downloadedCnt, so imageDownLoaded stays false and the loop stops there.
+                    // An entry with an empty icon url is skipped the way a failed download is.
                     if ( downloadList[downloadedCnt].getIconUrl() != "")
                     {
                         StartCoroutine(downloadImageFromUrl(downloadList[downloadedCnt].getIconUrl(), downloadList[downloadedCnt].getAppName()));
+                    }
+                    else
+                    {
+                        imageDownLoaded = true;
+                        downloadedCnt++;
                     }
                 }
             }
@@ -198,8 +202,8 @@ public class WebDBHelper : MonoBehaviour
     }
 
     /// <summary>
-    /// Sets wwwDownloaded for every successful request, paid or not, so Update parses any completed
-    /// response as the link list.
+    /// A successful paid request sets wwwDownloadedPaid; any other sets wwwDownloaded, so Update parses
+    /// it as the link list.
     /// </summary>
     private IEnumerator WaitForRequest(WWW www, bool paid)
     {
@@ -208,7 +212,10 @@ public class WebDBHelper : MonoBehaviour
         if (www.error == null) 
         {
             Debug.Log("WWW Ok!: " + www.text);
-            wwwDownloaded = true;
+            if (paid)
+                wwwDownloadedPaid = true;
+            else
+                wwwDownloaded = true;
             
         } else {
             Debug.Log("123"+ www.error);
@@ -488,11 +495,11 @@ public class WebDBHelper : MonoBehaviour
     }
 
     /// <summary>
-    /// The DB is closed only when it is not in use, and the object is destroyed in either case.
+    /// An open DB is closed first, and the object is destroyed in either case.
     /// </summary>
     public void destroyObject()
     {
-        if ( dbHelper.isDBUsing() == false )
+        if ( dbHelper.isDBUsing() == ConnectionStatus.connected )
         {
             dbHelper.closeDB();
         }

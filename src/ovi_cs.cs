@@ -1,0 +1,3 @@
+public class ovi_cs : dino_cs
+{
+}

@@ -1,0 +1,3 @@
+public class rap_cs : dino_cs
+{
+}

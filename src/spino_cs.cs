@@ -1,0 +1,3 @@
+public class spino_cs : dino_cs
+{
+}

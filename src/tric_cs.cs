@@ -1,0 +1,3 @@
+public class tric_cs : dino_cs
+{
+}
