@@ -18,7 +18,6 @@ public class WebServer
     {
         this.folder = folder;
         listener = new TcpListener(IPAddress.Loopback, port);
-        listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
     }
 
     public static void Main(string[] args)
@@ -28,8 +27,10 @@ public class WebServer
         Thread.Sleep(Timeout.Infinite);
     }
 
+    /// <summary>Starts listening, again after stop too.</summary>
     public void start()
     {
+        listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
         listener.Start();
         new Thread(() =>
         {
