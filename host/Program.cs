@@ -167,8 +167,9 @@ public static class Program
         button(add("Pause", top, 560, -40), gameManager, "PauseGame");
         button(add("play", top, 560, -40), gameManager, "PauseGame");
 
-        GameObject buttons = add("bgDinoBtns", null, 640, 60);
-        gameManager.bgDinoBtns = buttons.transform;
+        // setBgTop moves the background and each button by itself, so they stand side by side
+        gameManager.bgDinoBtns = add("bgDinoBtns", null, 640, 60).transform;
+        var buttons = new Transform[9];
         string[] species = { "ovi", "tric", "rap", "spino" };
         for (int i = 1; i <= 4; i++)
         {
@@ -178,19 +179,18 @@ public static class Program
             else if (i == 2) dino.AddComponent<tric_cs>();
             else if (i == 3) dino.AddComponent<rap_cs>();
             else dino.AddComponent<spino_cs>();
-            GameObject btn = add("btnDino" + i, buttons, (i - 2.5f) * 120, 0);
-            btn.AddComponent<Image>();
-            button(btn, gameManager, "switchPlayer", "Dino" + i);
-            add<Image>("btnDino" + i + "Sel", buttons, (i - 2.5f) * 120, 0).gameObject.tag = "DinoBtnSel";
+            buttons[i * 2 - 1] = button(add<Image>("btnDino" + i, null, 640 + (i - 2.5f) * 120, 60).gameObject, gameManager, "switchPlayer", "Dino" + i).transform;
+            buttons[i * 2] = add<Image>("btnDino" + i + "Sel", null, 640 + (i - 2.5f) * 120, 60).transform;
+            buttons[i * 2].gameObject.tag = "DinoBtnSel";
         }
-        gameManager.btnAnky = buttons.transform.Find("btnDino1");
-        gameManager.btnAnkySel = buttons.transform.Find("btnDino1Sel");
-        gameManager.btnTric = buttons.transform.Find("btnDino2");
-        gameManager.btnTricSel = buttons.transform.Find("btnDino2Sel");
-        gameManager.btnRex = buttons.transform.Find("btnDino3");
-        gameManager.btnRexSel = buttons.transform.Find("btnDino3Sel");
-        gameManager.btnBrach = buttons.transform.Find("btnDino4");
-        gameManager.btnBrachSel = buttons.transform.Find("btnDino4Sel");
+        gameManager.btnAnky = buttons[1];
+        gameManager.btnAnkySel = buttons[2];
+        gameManager.btnTric = buttons[3];
+        gameManager.btnTricSel = buttons[4];
+        gameManager.btnRex = buttons[5];
+        gameManager.btnRexSel = buttons[6];
+        gameManager.btnBrach = buttons[7];
+        gameManager.btnBrachSel = buttons[8];
 
         var enemy = new GameObject("Enemy", true);
         EnemyManager enemyManager = add<EnemyManager>("EnemyManager", null, 0, 0);
@@ -205,6 +205,6 @@ public static class Program
 
         GameObject camera = add("Main Camera", null, 0, 5);
         camera.AddComponent<Camera>();
-        button(add("btnCamera", buttons, 560, 0), camera.AddComponent<cam_cs>(), "toggleCamera");
+        button(add("btnCamera", null, 1200, 60), camera.AddComponent<cam_cs>(), "toggleCamera");
     }
 }

@@ -25,6 +25,13 @@ public class GameTests
         Engine.run(1.5f);
         Assert.Equal("00:02", gameManager.textTimeLeft.text);
         Assert.Equal("Score : 7", gameManager.textScore.text);
+        Input.buttonUp = "Fire1";
+        Input.mousePosition = new Vector3(3, 4, 0);
+        Assert.True(gameManager.Clicked());
+        Assert.Equal(new Vector2(3, 4), gameManager.GetCurrentPosition());
+        gameManager.setBgTop(10);
+        Assert.Equal(720 - 50 - 40 - 10, gameManager.textScore.transform.position.y);
+        Assert.Equal(60 - 10, World.find("btnDino3Sel").transform.position.y);
 
         Program.command("click Pause");
         Assert.False(gameManager.IsPlaying());
