@@ -115,8 +115,9 @@ public static class Program
         button(add("btnPlay", canvas, 640, 300), main, "OnClick");
 
         GameObject loading = add("Loading", canvas, 0, 0);
-        Engine.set(loading.AddComponent<LoadingController>(), "text", add<Text>("textLoading", loading, 640, 360));
-        Engine.set(loading.GetComponent<LoadingController>(), "loadingMode", LoadingMode.loadingStart);
+        LoadingController loadingController = loading.AddComponent<LoadingController>();
+        Engine.set(loadingController, "text", add<Text>("textLoading", loading, 640, 360));
+        Engine.set(loadingController, "loadingMode", LoadingMode.loadingStart);
 
         GameObject web = add("WebDBHelper", null, 0, 0);
         WebDBHelper webDBHelper = web.AddComponent<WebDBHelper>();

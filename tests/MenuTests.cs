@@ -76,6 +76,7 @@ public class MenuTests
     [Fact]
     public void AdManagerRequestsShowsAndReportsEachKindOfAd()
     {
+        MobileAds.SetRequestConfiguration(new RequestConfiguration());
         World.menu();
         AdManager ads = Object.FindObjectOfType<AdManager>();
 
