@@ -115,7 +115,7 @@ public class AdManager : MonoBehaviour, IUnityAdsListener
     //**3/8追加
     public void showVideoAds()
     {
-        if(gameMode != GameMode.screenshot && Advertisement.IsReady())
+        if(gameMode != GameMode.screenshot && Advertisement.IsReady(myPlacementId))
             showUnity();
     }
 
@@ -319,8 +319,9 @@ public class AdManager : MonoBehaviour, IUnityAdsListener
     public void HandleOnAdFailedToLoadBanner(object sender, AdFailedToLoadEventArgs args)
     {
         
-        // A failed banner load immediately builds and loads a fresh BannerView, so retries repeat
-        // with no delay until one load succeeds.
+        // A failed banner load destroys its BannerView and immediately builds and loads a fresh one,
+        // so retries repeat with no delay until one load succeeds.
+        bannerView.Destroy();
         RequestBanner();//falseだとエラーが出るのでこの記述
         Debug.Log("BannerLoadFailed");
         
@@ -381,7 +382,9 @@ public class AdManager : MonoBehaviour, IUnityAdsListener
 
        
         
-        // Each call replaces the interstitial and attaches a new set of handlers to it.
+        // Each call destroys the previous interstitial, then replaces it and attaches a new set of
+        // handlers to it.
+        if (interstitial != null) interstitial.Destroy();
         interstitial = new InterstitialAd(adUnitId);
 
 

@@ -177,7 +177,7 @@ public class WebDBHelper : MonoBehaviour
 
     public WWW getPaidUrl()
     {
-        string url = androidPaidUrl + appName;
+        string url = (Application.platform == RuntimePlatform.IPhonePlayer ? iOSPaidUrl : androidPaidUrl) + appName;
         WWW www = new WWW(url);
         Debug.Log(url);
         Debug.Log(androidPaidUrl);
@@ -321,7 +321,7 @@ public class WebDBHelper : MonoBehaviour
                 string imgUrlDB = "";
                 string url = "";
                 
-                if((int)gameType == 0)
+                if((int)gameType == 0 || gameType == GameType.kids)
                 {
                     if(jsonvale["list"][i]["name"] != null)
                     {

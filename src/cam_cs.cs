@@ -41,7 +41,7 @@ public class cam_cs : MonoBehaviour
             // short way around 360.
             x = Mathf.LerpAngle(x, target.eulerAngles.y, 0.05f);
 
-            Quaternion rotation = Quaternion.Euler(target.eulerAngles.z + 15.0f, x, 0.0f);
+            Quaternion rotation = Quaternion.Euler(target.eulerAngles.x + 15.0f, x, 0.0f);
 
             Vector3 position = ( rotation * offset ) + target.position;
             

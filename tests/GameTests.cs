@@ -147,5 +147,9 @@ public class GameTests
         Program.command("click btnCamera");
         Engine.frame();
         near(Quaternion.Euler(15, 90, 0) * new Vector3(0, 5, -9) + player.position, camera.position);
+
+        player.rotation = Quaternion.Euler(10, 90, 0);
+        Engine.frame();
+        near(Quaternion.Euler(25, 90, 0) * new Vector3(0, 5, -9) + player.position, camera.position);
     }
 }

@@ -96,6 +96,19 @@ public class MoreGamesTests
     }
 
     [Fact]
+    public void AKidsListIsReadWithTheSameKeys()
+    {
+        World.reset();
+        Engine.load(0);
+        WebDBHelper helper = Object.FindObjectOfType<WebDBHelper>();
+        Engine.set(helper, "gameType", GameType.kids);
+        Engine.run(1);
+
+        Assert.Equal(links, helper.getLinkList().Select(l => l.getAppName()));
+        Assert.Equal(links, buttons());
+    }
+
+    [Fact]
     public void TheArrowsPageTheListByWholeItemsWithinItsEnds()
     {
         World.menu();
