@@ -307,20 +307,20 @@ public class MoreGamesController : MonoBehaviour
     {
         if(left == true)
         {
-            btnLeft.transform.GetComponent<Image>().sprite = (Sprite)Resources.Load<Sprite>("Sprites/btn_arrow_left_hover");
+            btnLeft.transform.GetComponent<Image>().sprite = Resources.Load<Sprite>("Sprites/btn_arrow_left_hover");
         }
         else 
         {
-            btnLeft.transform.GetComponent<Image>().sprite = (Sprite)Resources.Load<Sprite>("Sprites/btn_arrow_left");
+            btnLeft.transform.GetComponent<Image>().sprite = Resources.Load<Sprite>("Sprites/btn_arrow_left");
         }
 
         if(right == true)
         {
-            btnRight.transform.GetComponent<Image>().sprite = (Sprite)Resources.Load<Sprite>("Sprites/btn_arrow_right_hover");
+            btnRight.transform.GetComponent<Image>().sprite = Resources.Load<Sprite>("Sprites/btn_arrow_right_hover");
         }
         else 
         {
-            btnRight.transform.GetComponent<Image>().sprite = (Sprite)Resources.Load<Sprite>("Sprites/btn_arrow_right");
+            btnRight.transform.GetComponent<Image>().sprite = Resources.Load<Sprite>("Sprites/btn_arrow_right");
         }
     }
 

@@ -281,7 +281,7 @@ public class WebDBHelper : MonoBehaviour
         float incY=((1.0f / source.height)*((float)source.height/targetHeight));
         for (int px=0; px<rpixels.Length; px++) {
             rpixels[px] = source.GetPixelBilinear(incX*((float)px%targetWidth),
-                incY*((float)Mathf.Floor(px/targetWidth)));
+                incY*Mathf.Floor(px/targetWidth));
         }
         result.SetPixels(rpixels,0);
         result.Apply();
@@ -321,7 +321,7 @@ public class WebDBHelper : MonoBehaviour
                 string imgUrlDB = "";
                 string url = "";
                 
-                if((int)gameType == 0 || gameType == GameType.kids)
+                if(gameType == GameType.dinosaur || gameType == GameType.kids)
                 {
                     if(jsonvale["list"][i]["name"] != null)
                     {
