@@ -90,9 +90,6 @@ public class AdManager : MonoBehaviour, IUnityAdsListener
                .SetTagForChildDirectedTreatment(TagForChildDirectedTreatment.True)
                .build();
             MobileAds.SetRequestConfiguration(requestConfiguration);
-
-
-            MobileAds.SetRequestConfiguration(requestConfiguration);
         }
 
         //gameMode == GameMode.screenshotでなければ広告を読み込み

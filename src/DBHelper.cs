@@ -45,7 +45,6 @@ public class DBHelper : MonoBehaviour {
             // it when no file exists there yet.
             string filePath = System.IO.Path.Combine(Application.persistentDataPath, dbName);
             string streamingAssetsPath = System.IO.Path.Combine(Application.streamingAssetsPath, dbName);
-            string pPath = Application.persistentDataPath + filePath;
 
             // Check database file exists
             if (!System.IO.File.Exists(filePath))
@@ -62,10 +61,6 @@ public class DBHelper : MonoBehaviour {
 				}
 				else
                 {
-                    if (!System.IO.File.Exists(pPath))
-                    {
-                        pPath = System.IO.Path.Combine(Application.persistentDataPath, filePath);
-                    }
 					System.IO.File.Copy(streamingAssetsPath, filePath, true);
                 }
             }

@@ -309,9 +309,7 @@ public class GameManager : MonoBehaviour {
 
     public void setPlayer(string playerTag, string type)
     {
-        GameObject __player = null;
-
-        __player = GameObject.FindGameObjectWithTag(playerTag);
+        GameObject __player = GameObject.FindGameObjectWithTag(playerTag);
 
         if (__player != null)
         {
@@ -342,7 +340,7 @@ public class GameManager : MonoBehaviour {
         // All selected-button images are hidden, then only "btn<type>Sel" is shown; the alpha is
         // clamped, so 100 acts as fully opaque.
         foreach (GameObject o in GameObject.FindGameObjectsWithTag("DinoBtnSel"))
-            o.GetComponent<Image>().setTransparency(0f); ;
+            o.GetComponent<Image>().setTransparency(0f);
 
         string name = "btn"+ currentPlayerType + "Sel";
         Debug.Log("Show button : "+name);

@@ -219,8 +219,7 @@ public class MoreGamesController : MonoBehaviour
     /// </summary>
     private void getScreenRatio()
     {
-        float fWidth = Screen.width;
-        ratioWidth = fWidth / 1280;
+        ratioWidth = Screen.width / 1280f;
         ratioHeight = Screen.height / 720f;
     }
 

@@ -246,8 +246,7 @@ public class WebDBHelper : MonoBehaviour
             texture.Apply();
             texture = ScaleTexture(texture, 215, 149);
                                
-            byte[] _bytes;
-            _bytes = texture.EncodeToPNG();
+            byte[] _bytes = texture.EncodeToPNG();
             Debug.Log(_bytes);                       
             // The icon is not written when the name yields no valid path, but the count still
             // advances.
