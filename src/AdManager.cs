@@ -32,7 +32,7 @@ public class AdManager : MonoBehaviour, IUnityAdsListener
 
     //Reward Interstitial **********************************
     [SerializeField] private string androidRewardInterstitialId;
-    private string testId_iOS_RewardInterstital = "ca-app-pub-3940256099942544/1712485313";
+    private string testId_iOS_RewardInterstitial = "ca-app-pub-3940256099942544/1712485313";
 
 
     //iOS id **************************************

@@ -312,9 +312,9 @@ public class WebDBHelper : MonoBehaviour
     {
         if(www.error == null)
         {    
-            JsonData jsonvale = JsonMapper.ToObject(www.text);
+            JsonData jsonValue = JsonMapper.ToObject(www.text);
             
-            for ( int i = 0; i < jsonvale["list"].Count; i++ )
+            for ( int i = 0; i < jsonValue["list"].Count; i++ )
             {
                 string nameDB = "";
                 string imgUrlDB = "";
@@ -322,47 +322,47 @@ public class WebDBHelper : MonoBehaviour
                 
                 if(gameType == GameType.dinosaur || gameType == GameType.kids)
                 {
-                    if(jsonvale["list"][i]["name"] != null)
+                    if(jsonValue["list"][i]["name"] != null)
                     {
-                        nameDB = jsonvale["list"][i]["name"].ToString();
+                        nameDB = jsonValue["list"][i]["name"].ToString();
                     }
 
-                    if(jsonvale["list"][i]["url"] != null)
+                    if(jsonValue["list"][i]["url"] != null)
                     {
-                        url = jsonvale["list"][i]["url"].ToString();
+                        url = jsonValue["list"][i]["url"].ToString();
                     }
 
-                    if(jsonvale["list"][i]["icon_url"] != null)
+                    if(jsonValue["list"][i]["icon_url"] != null)
                     {
-                        imgUrlDB = jsonvale["list"][i]["icon_url"].ToString();
+                        imgUrlDB = jsonValue["list"][i]["icon_url"].ToString();
                     }
                 }
                 else if (gameType == GameType.girl)
                 {
-                    if(jsonvale["list"][i]["app_name"] != null)
+                    if(jsonValue["list"][i]["app_name"] != null)
                     {
-                        nameDB = jsonvale["list"][i]["app_name"].ToString();
+                        nameDB = jsonValue["list"][i]["app_name"].ToString();
                     }
 
-                    if(jsonvale["list"][i]["url_apple"] != null)
+                    if(jsonValue["list"][i]["url_apple"] != null)
                     {
-                        url = jsonvale["list"][i]["url_apple"].ToString();
+                        url = jsonValue["list"][i]["url_apple"].ToString();
                     }
 
-                    if(jsonvale["list"][i]["icon_url"] != null)
+                    if(jsonValue["list"][i]["icon_url"] != null)
                     {
-                        imgUrlDB = jsonvale["list"][i]["icon_url"].ToString();
+                        imgUrlDB = jsonValue["list"][i]["icon_url"].ToString();
                     }
                 }
             
                 if(this.appName != nameDB)
                 {
-                    LinkInfo temp = new LinkInfo();
-                    temp.setAppName(nameDB);
-                    temp.setUrl(url);
-                    temp.setIconUrl(imgUrlDB);
+                    LinkInfo info = new LinkInfo();
+                    info.setAppName(nameDB);
+                    info.setUrl(url);
+                    info.setIconUrl(imgUrlDB);
 
-                    linkList.Add(temp);
+                    linkList.Add(info);
                 }
 
             }
